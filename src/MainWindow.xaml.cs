@@ -212,10 +212,9 @@ namespace BeAPart
         private async Task<bool> Connect()
         {
             string[] parts = TBHost.Text.Split(':');
-            int port = 8000;
-            // TryParse sets port to 0 on failure, so "host:abc" connects to port 0, not 8000.
-            if ( parts.Length == 2 )
-                int.TryParse( parts[1], out port );
+            int port;
+            if ( parts.Length != 2 || !int.TryParse( parts[1], out port ) )
+                port = 8000;
 
             var c = new TcpClient();
             try {
