@@ -103,7 +103,7 @@ namespace BeAPart
             if ( c.preview.image != null && System.IO.File.Exists( c.preview.image ) ) {
                 var bitmap = new System.Windows.Media.Imaging.BitmapImage();
                 bitmap.BeginInit();
-                bitmap.UriSource = new Uri( c.preview.image, UriKind.Relative );
+                bitmap.UriSource = new Uri( Path.GetFullPath( c.preview.image ) );
                 bitmap.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
                 bitmap.EndInit();
                 this.ImgPreview.Source = bitmap;
