@@ -46,7 +46,7 @@ namespace BeAPart
             // dereference of c non-null.
             Config c = Config.Load(cfile) ?? new Config();
             MeasureGroup.SetNoise( c.noise );
-            eid = c.preview.title;
+            eid = c.preview.title ?? "";
             measures = new List<MeasureGroup>();
             eventbuttons = new List<EventButton>();
 
@@ -155,8 +155,8 @@ namespace BeAPart
             MemoryStream savedStream = new MemoryStream();
             var writer = new BinaryWriter(savedStream);
 
-            // BinaryWriter writes strings length-prefixed, and throws on null, so a null config
-            // title fails here.
+            // BinaryWriter writes strings length-prefixed, and throws on null; a null config title
+            // was already replaced by "" in the constructor.
             writer.Write( eid );
             writer.Write( eventbuttons.Count );
             writer.Write( measures.Count );
