@@ -220,7 +220,9 @@ namespace BeAPart
             try {
                 await c.ConnectAsync( parts[0], port );
             }
-            catch ( SocketException ) {
+            catch ( Exception ex ) when ( ex is SocketException || ex is ArgumentException ) {
+                // A failed connect, a bad host or a port above 65535 leaves it unconnected.
+                c.Close();
                 return false;
             }
 
