@@ -282,11 +282,12 @@ namespace BeAPart
         {
             float n;
             if ( float.TryParse( TBNoise.Text, out n ) ) {
-                // Noise is clamped to 0..100 percent; rewriting the text raises TextChanged again,
-                // which then parses the same value.
+                // Noise is clamped to 0..100 percent; only a clamped value rewrites the text, so
+                // typing is not disturbed, and the rewrite raises TextChanged again with that value.
                 float v = Math.Min (100, Math.Max(0, n) );
                 MeasureGroup.SetNoise( v );
-                TBNoise.Text = v.ToString( "N2" );
+                if ( v != n )
+                    TBNoise.Text = v.ToString( "N2" );
             }
         }
     }
