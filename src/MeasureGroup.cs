@@ -72,14 +72,14 @@ namespace BeAPart
         {
             double v = value.Value;
 
-            double containerRange = value.Maximum - value.Minimum;
+            double range = value.Maximum - value.Minimum;
             // Noise only adds: for range 0..100, value 40 and noise 10, the result lies between 40
             // and 50.
-            double noiseOffset = v + noise / 100 * containerRange * rand.NextDouble ();
+            double noisyValue = v + noise / 100 * range * rand.NextDouble ();
 
             // Clamped to the slider range, then cut toward zero, so 49.9 is sent as 49.
-            noiseOffset = Math.Min (value.Maximum, Math.Max (value.Minimum, noiseOffset));
-            val = (int)noiseOffset;
+            noisyValue = Math.Min (value.Maximum, Math.Max (value.Minimum, noisyValue));
+            val = (int)noisyValue;
 
             UpdateValueLabel ();
         }
