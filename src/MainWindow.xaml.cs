@@ -152,8 +152,8 @@ namespace BeAPart
         /// </summary>
         private byte[] Serialize()
         {
-            MemoryStream savedStream = new MemoryStream();
-            var writer = new BinaryWriter(savedStream);
+            MemoryStream stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
 
             // BinaryWriter writes strings length-prefixed, and throws on null; a null config title
             // was already replaced by "" in the constructor.
@@ -161,9 +161,7 @@ namespace BeAPart
             writer.Write( eventbuttons.Count );
             writer.Write( measures.Count );
 
-            var now = DateTimeOffset.Now;
-            var timestamp = now.ToUnixTimeMilliseconds();
-            writer.Write( timestamp );
+            writer.Write( DateTimeOffset.Now.ToUnixTimeMilliseconds() );
 
             foreach ( var evt in eventbuttons ) {
                 int value = evt.Value;
@@ -181,12 +179,12 @@ namespace BeAPart
 
             // Position is read before Close, since the stream cannot be used once the writer
             // closes it.
-            long size = savedStream.Position;
+            long size = stream.Position;
             writer.Close();
 
             byte[] data = new byte[size];
             // GetBuffer may be longer than what was written; only the first size bytes are copied.
-            System.Array.Copy( savedStream.GetBuffer(), data, size );
+            System.Array.Copy( stream.GetBuffer(), data, size );
 
             return data;
         }
