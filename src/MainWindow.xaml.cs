@@ -100,7 +100,7 @@ namespace BeAPart
         private void SetPreview( Config c )
         {
             this.LPreview.Content = c.preview.title ?? "";
-            if ( c.preview.image != null && System.IO.File.Exists( c.preview.image ) ) {
+            if ( c.preview.image != null && File.Exists( c.preview.image ) ) {
                 var bitmap = new System.Windows.Media.Imaging.BitmapImage();
                 bitmap.BeginInit();
                 bitmap.UriSource = new Uri( Path.GetFullPath( c.preview.image ) );
@@ -184,7 +184,7 @@ namespace BeAPart
 
             byte[] data = new byte[size];
             // GetBuffer may be longer than what was written; only the first size bytes are copied.
-            System.Array.Copy( stream.GetBuffer(), data, size );
+            Array.Copy( stream.GetBuffer(), data, size );
 
             return data;
         }
